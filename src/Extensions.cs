@@ -501,8 +501,8 @@ public static class Extensions
     {
         int i = 0, j = 0;
         Renderer exchangeI = null;
-        // Insertion-style pass that compares each element with all earlier ones and swaps in
-        // place; it costs O(n^2).
+        // Insertion-style pass that moves each element down past the earlier ones it beats; it
+        // costs O(n^2).
         for (i = 0; i < arr.Length; i++)
         {
             for (j = i - 1; j >= 0; j--)
@@ -511,19 +511,19 @@ public static class Extensions
                 {
                     //从大到小冒泡排序
                     case SortMode.Decrease:
-                        if (arr[i].sortingOrder > arr[j].sortingOrder)
+                        if (arr[j + 1].sortingOrder > arr[j].sortingOrder)
                         {
-                            exchangeI = arr[i];
-                            arr[i] = arr[j];
+                            exchangeI = arr[j + 1];
+                            arr[j + 1] = arr[j];
                             arr[j] = exchangeI;
                         }
                         break;
                     //从小到大冒泡排序
                     case SortMode.Increase:
-                        if (arr[i].sortingOrder < arr[j].sortingOrder)
+                        if (arr[j + 1].sortingOrder < arr[j].sortingOrder)
                         {
-                            exchangeI = arr[i];
-                            arr[i] = arr[j];
+                            exchangeI = arr[j + 1];
+                            arr[j + 1] = arr[j];
                             arr[j] = exchangeI;
                         }
                         break;

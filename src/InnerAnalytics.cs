@@ -180,9 +180,8 @@ public static class InnerAnalytics
     {
         if (analytyInfo.distanceWithOutPlayer >= tempInfo.distance)
             return analytyInfo.distanceWithOutPlayer;
-        // Compares the recorded best player count, not this run's count, so after any run with a
-        // player this record stops updating.
-        if (analytyInfo.playerCount >= 1)
+        // Only a run in which no runner was added counts.
+        if (tempInfo.playerCount >= 1)
             return analytyInfo.distanceWithOutPlayer;
 
         analytyInfo.distanceWithOutPlayer = tempInfo.distance;

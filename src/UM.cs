@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.UI;
 using DataType = SysData.DataType;
 
 #region DataManager
@@ -205,6 +204,7 @@ public class UM : MonoBehaviour
         StartBlackBGFade(false);
         // The first raid starts 15 s after the screen opens.
         StartBattleEvent(15.0f);
+        StartDataCostBySecond();
         StartCoroutine(ShowAddPlayerButton());
         StartCoroutine(ShowAddSpeedButton());
         StartCoroutine(UpdateDistance());
