@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         internal static string[] names = { "Default" };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
+        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l);
     }
