@@ -70,6 +70,8 @@ namespace Example
             text.AppendLine($"scene {SceneManager.GetActiveScene().buildIndex}, time {Time.time:F1} s");
             foreach (var label in Host.SceneObjects().SelectMany(g => g.GetComponents<UILabel>()))
                 if (label.enabled) text.AppendLine($"{label.name}: {label.text.Replace("\n", " / ")}");
+            foreach (var sprite in Host.SceneObjects().SelectMany(g => g.GetComponents<UISprite>()))
+                if (sprite.enabled && sprite.spriteName != null) text.AppendLine($"{sprite.name}: [{sprite.spriteName}]");
             if (SceneManager.GetActiveScene().buildIndex >= 2 && GM.gm != null)
             {
                 foreach (var (runner, i) in GM.gm.players.Select((p, i) => (p, i)))
