@@ -54,7 +54,6 @@ namespace UnityEngine
         public bool useWorldSpace { get; set; } = true;
         public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class TrailRenderer : Renderer
@@ -74,7 +73,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float orthographicSize { get; set; } = 5;
+        const float orthographicSize = 5;
         /// <summary>The camera tagged MainCamera.</summary>
         public static Camera main => Host.SceneObjects().Where(g => g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
