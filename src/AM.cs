@@ -15,9 +15,8 @@ public class AM
     public static int maxnum = 10;
     public static AudioPlayer AddAudioPlayer(string name, AudioType type = AudioType.Sound)
     {
-        // The cap is checked before the duplicate-name test, so asking again for an existing name
-        // still throws once ten players exist.
-        if (apDic.Count >= maxnum)
+        // The cap holds for new names only; an existing name is returned below.
+        if (apDic.Count >= maxnum && !apDic.ContainsKey(name))
         {
             throw new System.Exception(string.Format("音频播放器数量超过{0}个限制!!!!!", maxnum));
         }

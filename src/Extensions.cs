@@ -98,8 +98,7 @@ public static class Extensions
     /// </summary>
     public static int GetSceneCount(this GameObject obj)
     {
-        // Counts loaded scenes, not scenes in the build settings.
-        return SceneManager.sceneCount;
+        return SceneManager.sceneCountInBuildSettings;
     }
 
 
@@ -224,9 +223,9 @@ public static class Extensions
 
         //直线的单位法向量
         Vector2 curVec = vector3.IgnoreYAxis();
-        // Divides by curVec.y, so a direction with zero z gives infinity or NaN.
-        float param = -origion.x * curVec.x / curVec.y;
-        Vector2 normalVec = new Vector2(origion.x, param).normalized;//注意顺序,顺逆时针影响正负
+        // The normal points to the right of the direction, whatever the start point.
+        float param = -curVec.x;
+        Vector2 normalVec = new Vector2(curVec.y, param).normalized;//注意顺序,顺逆时针影响正负
 
         //两个向量越靠近,点积越大,超过90°约等于0,超过90°小于0
         float result = Vector2.Dot(normalVec, pointDir);
@@ -243,10 +242,8 @@ public static class Extensions
     {
         Vector2 pointDir = (point - originPoint).normalized;
 
-        float origionX = originPoint.x;
-        // Same division by vector2.y; a horizontal direction gives an infinite or NaN result.
-        float param = -origionX * vector2.x / vector2.y;
-        Vector2 normalVec = new Vector2(origionX, param).normalized;
+        float param = -vector2.x;
+        Vector2 normalVec = new Vector2(vector2.y, param).normalized;
 
         float result = Vector2.Dot(normalVec, pointDir);
         return result < 0;
@@ -401,19 +398,21 @@ public static class Extensions
     /// <param name="fps">触发震动的频率 60/0.8s</param> 
     public static System.Collections.IEnumerator StartShake(this Transform tran, float shakeTime, float shakeDelta, float fps = 60f, float frameTime = 0f)
     {
+        Vector3 origin = tran.position;
         while (shakeTime > 0)
         {
             yield return 0;
             shakeTime -= Time.deltaTime;
             frameTime += Time.deltaTime;
-            // Jitter happens at most once per 1/fps seconds; frameTime resets, so offsets pile up
-            // and the object is never put back.
+            // Jitter happens at most once per 1/fps seconds, each offset taken from the start
+            // position, which is restored at the end.
             if (frameTime > (1.0 / fps))
             {
                 frameTime = 0;
-                tran.position += new Vector3(shakeDelta * (UnityEngine.Random.value - 0.5f), shakeDelta * (UnityEngine.Random.value - 0.5f), 0);
+                tran.position = origin + new Vector3(shakeDelta * (UnityEngine.Random.value - 0.5f), shakeDelta * (UnityEngine.Random.value - 0.5f), 0);
             }
         }
+        tran.position = origin;
     }
 
 

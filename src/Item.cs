@@ -155,6 +155,7 @@ public class Item : MonoBehaviour {
                 // exclusive).
                 subNum = triPlayer.IsItemAdd ? Random.Range(2, 4) : Random.Range(1, 3);
                 StartCoroutine(CreateSubItem());
+                DestroyEvent();
                 switch (subItemType)
                 {
                     case ItemType.Water:

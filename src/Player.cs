@@ -68,8 +68,8 @@ public class Player : MonoBehaviour
     public float M_Speed
     {
         // While jumping or flying the getter returns the target directly, so the Lerp in Update
-        // sets that speed at once.
-        get { return IsJump || IsFly ? maxSpeed : m_Speed; }
+        // sets that speed at once; once the level is over, the end jump's launch speed eases down.
+        get { return (IsJump || IsFly) && !GM.gm.IsOver ? maxSpeed : m_Speed; }
         set
         {
             m_Speed = value;

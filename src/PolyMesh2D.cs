@@ -42,7 +42,7 @@ public class PolyMesh2D : MonoBehaviour {
 
 
 	public float wide {
-		get { return lastpoint.x - toppoints[0].x; }
+		get { return toppoints[toppoints.Length - 1].x - toppoints[0].x; }
 	}
 
 	/// <summary>

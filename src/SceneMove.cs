@@ -109,9 +109,9 @@ public class SceneMove : MonoBehaviour {
                 transform.localPosition += Vector3.right * dirParam * createdis * 3f; ;
 			break;
 		case ObjType.Sun:
-                // Reflects the sun about the camera position, and passing the edge starts the
+                // Reflects the sun to the camera's other side, and passing the edge starts the
                 // night and the battle event.
-                transform.localPosition = Camera.main.transform.position - transform.localPosition;
+                transform.localPosition = new Vector3(-transform.localPosition.x, transform.localPosition.y, transform.localPosition.z);
                 GM.gm.IsNight = true;
                 UM.um.StartBattleEvent(5f);
             break;

@@ -268,10 +268,10 @@ public class StartScene : MonoBehaviour
                     resultStep = InnerAnalytics.analytyInfo.distance >= 300;
                     break;
                 case 1:
-                    resultStep = InnerAnalytics.analytyInfo.distance >= 1800;
+                    resultStep = InnerAnalytics.analytyInfo.distance >= 1500;
                     break;
                 case 2:
-                    resultStep = InnerAnalytics.analytyInfo.distance >= 1500;
+                    resultStep = InnerAnalytics.analytyInfo.distance >= 1800;
                     break;
                 case 3:
                     resultStep = InnerAnalytics.analytyInfo.missedCount >= 5;

@@ -364,7 +364,7 @@ public class UM : MonoBehaviour
         eventCount++;
         eventTimer.text = string.Format(
             Language.eventTimer[SysData.languageId],
-            Mathf.CeilToInt(timer / 60));
+            Mathf.CeilToInt(timer / 60f));
         eventTitle.color = Color.white;
         eventTimer.color = Color.red;
         eventTitle.alpha = 0;
@@ -384,7 +384,7 @@ public class UM : MonoBehaviour
         {
             eventTimer.text = string.Format(
                 Language.eventTimer[SysData.languageId],
-                Mathf.CeilToInt(timer / 60));
+                Mathf.CeilToInt(timer / 60f));
             timer--;
             yield return 0;
         }

@@ -50,8 +50,9 @@ public class Wolf : BaseTrap
     {
         if (IsAwake)        //如果是唤醒状态
         {
-            // The fixed 0.05 factor per frame makes acceleration depend on frame rate.
-            M_Speed = Mathf.Lerp(M_Speed, maxSpeed, 0.05f);  //陷阱的速度用线性插值换算，逐渐接近maxSpeed
+            // The fixed 0.05 factor per frame makes acceleration depend on frame rate. A dead wolf
+            // stays stopped.
+            M_Speed = Mathf.Lerp(M_Speed, IsDead ? 0 : maxSpeed, 0.05f);  //陷阱的速度用线性插值换算，逐渐接近maxSpeed
             IsGrandWatch();                 //判断是否连续下落
             transform.position += m_vect;   //让狼朝理想状态加速，但小于maxSpeed
         }

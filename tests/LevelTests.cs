@@ -382,7 +382,7 @@ public class LevelTests
         Assert.Equal("Remaining time 45s", Label("EventTimer").text);
         Play.Wait(100 / 60f + 10f);
         Assert.True(Label("EventTitle").alpha >= 1);
-        Assert.InRange(int.Parse(Regex.Match(Label("EventTimer").text, @"\d+").Value), 34, 35);
+        Assert.InRange(int.Parse(Regex.Match(Label("EventTimer").text, @"\d+").Value), 35, 36);
     }
 
     [Fact]
@@ -443,6 +443,7 @@ public class LevelTests
         sun.localPosition = new Vector3(-9.99f, 3, 20);
         Play.Wait(0.1f);
         Assert.True(GM.gm.IsNight);
+        Assert.Equal((10f, 3f, 20f), (MathF.Round(sun.localPosition.x), sun.localPosition.y, sun.localPosition.z));   // reflected to the right
         Hold();
         Play.Wait(1f);
         Assert.True(Cam("Night").GetComponent<SpriteRenderer>().color.a > 0.5f);

@@ -208,6 +208,12 @@ public class ThroughoutTests
         Assert.False(new Vector2(0, 1).PointOnLeftSide2D(new Vector2(1, 0), new Vector2(2, 5)));
         Assert.True(new Vector3(0, 0, 1).PointOnLeftSide3D(new Vector3(1, 0, 0), new Vector3(0, 9, 0)));
         Assert.False(new Vector3(0, 0, 1).PointOnLeftSide3D(new Vector3(1, 0, 0), new Vector3(2, 9, 5)));
+        // a start point at x 0 or below, and a line across x
+        Assert.True(new Vector2(0, 1).PointOnLeftSide2D(new Vector2(-1, 0), new Vector2(-2, 0)));
+        Assert.True(new Vector2(1, 0).PointOnLeftSide2D(Vector2.zero, new Vector2(3, 1)));
+        Assert.False(new Vector2(1, 0).PointOnLeftSide2D(Vector2.zero, new Vector2(3, -1)));
+        Assert.True(new Vector3(0, 0, 1).PointOnLeftSide3D(new Vector3(-1, 0, 0), new Vector3(-2, 9, 0)));
+        Assert.True(new Vector3(1, 0, 0).PointOnLeftSide3D(Vector3.zero, new Vector3(3, 0, 1)));
         Assert.Equal(3, new Vector2(0, 3).DisOfPoint2Vector(new Vector2(-1, 0), new Vector2(1, 0)), 4);
         Assert.Equal(3, new Vector3(0, 7, 3).DisOfPoint2Vector(new Vector3(-1, 0, 0), new Vector3(1, 5, 0)), 4);
         Assert.Equal((2.5f, -2.5f), (Vector3.zero.GetArcY(Vector3.zero), Vector3.zero.GetArcY(new Vector3(5, 0, 0))));
@@ -241,6 +247,7 @@ public class ThroughoutTests
         var still = shaken.position;
         Play.Wait(0.2f);
         Assert.Equal(still, shaken.position);
+        Assert.Equal(Vector3.zero, shaken.position);
 
         int loads = 0, loaded = -1;
         go.AddListenerOnLoaded((s, m) => { loads++; loaded = s.buildIndex; });
@@ -308,6 +315,7 @@ public class ThroughoutTests
             Assert.Equal(29, round.Length);
             for (int i = 0; i < 14; i++) Assert.Equal((top[i], road.botpoints[i]), (round[i], round[27 - i]));
             Assert.Equal(top[0], round[28]);
+            Assert.Equal(top[13].x, road.wide, 3);
         }
         Assert.Equal(78, road.GetComponent<MeshFilter>().mesh.vertices.Length);
         road.AddEdge2D();

@@ -167,7 +167,7 @@ public class TitleTests
         var cases = new[]
         {
             (new InnerAnalytics.AnalytyInfo { distance = 1500, missionCount = 1, playerCount = 5, distanceWithOutPlayer = 500, withOutSpeedUp = 1, day = 3 },
-             "1010011010110"),
+             "1100011010110"),
             (new InnerAnalytics.AnalytyInfo { distance = 1800, missedCount = 5, missionCount = 10, playerCount = 10, distanceWithOutPlayer = 1000, day = 5 },
              "1111101111011"),
             (new InnerAnalytics.AnalytyInfo { distance = 299, missedCount = 4, missionCount = 9, playerCount = 4, distanceWithOutPlayer = 499, day = 2 },
