@@ -10,17 +10,6 @@ using Xunit;
 /// <summary>Level scenes (jobs 8-22): each test skips the title to a level and plays it frame by frame.</summary>
 public class LevelTests
 {
-    /// <summary>Play.Level with start data of the test's own: SysData set before the level loads.</summary>
-    static void Start(bool guided = true, Action data = null, float wait = 2f)
-    {
-        Environment.SetEnvironmentVariable("LANG", "C.UTF-8");
-        Play.Fresh(guided);
-        data?.Invoke();
-        Play.Wait(0.1f);
-        Play.Click("SkipToNext");
-        Play.Wait(wait);
-    }
-
     static Transform UI(string path) => Host.SceneObjects().First(g => g.name == "UI Root").transform.Find(path);
     static UILabel Label(string path) => UI(path).GetComponent<UILabel>();
     static Transform Cam(string name) => GM.gm.moveTran.Find(name);
@@ -56,7 +45,7 @@ public class LevelTests
     [Fact]
     public void LevelStartShowsDayAndResourcesFadesInAndFreezesTimeUntilTheGuardIsDismissed()
     {
-        Start(false, () => { SysData.person = 2; SysData.day = 3; SysData.water = 150; SysData.weapon = 7; }, 0.8f);
+        Play.Level(false, () => { SysData.person = 2; SysData.day = 3; SysData.water = 150; SysData.weapon = 7; }, 0.8f);
         Assert.Equal(2, Scene);
         Assert.NotNull(GM.gm.player);
         Assert.InRange(UI("Black").GetComponent<UISprite>().alpha, 0.5f, 1f);
@@ -93,7 +82,7 @@ public class LevelTests
     [Fact]
     public void RoadPiecesMoveAheadWithObjectsAndTheEndMarkerComesPastDistance200()
     {
-        Start();
+        Play.Level();
         var roads = Host.SceneObjects().Select(g => g.GetComponent<PolyMesh2D>()).Where(r => r != null).ToList();
         Assert.Equal(4, roads.Count);
         foreach (var r in roads)
@@ -127,7 +116,7 @@ public class LevelTests
     [Fact]
     public void RunnersComeEvery0_3sFollowersCloseTheGapAndTheCameraFollowsNeverBackward()
     {
-        Start(data: () => SysData.person = 3, wait: 0);
+        Play.Level(data: () => SysData.person = 3, wait: 0);
         var born = new List<float>();
         for (int i = 0; i < 120; i++)
         {
@@ -176,7 +165,7 @@ public class LevelTests
     [Fact]
     public void TapJumpsTapInTheAirFliesHigherLandingClearsBothAndRunnersActInTurn()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         float y = p.transform.position.y;
@@ -199,7 +188,7 @@ public class LevelTests
         Assert.False(p.IsFly);
         Assert.True(p.IsState("Run"));
 
-        Start(data: () => SysData.person = 3);
+        Play.Level(data: () => SysData.person = 3);
         Clear();
         Play.Wait(0.5f);
         var all = GM.gm.players;
@@ -218,7 +207,7 @@ public class LevelTests
     [Fact]
     public void SlideDropsTheRunnerToTheLowerRoadWhereItRunsOn()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         Play.Click("PlayerDrop");
@@ -235,7 +224,7 @@ public class LevelTests
     [Fact]
     public void FallingBelowMinus10LosesARunnerAndTheLastOneLosesTheLevel()
     {
-        Start(data: () => SysData.person = 2);
+        Play.Level(data: () => SysData.person = 2);
         Clear();
         var lead = GM.gm.player;
         var other = GM.gm.players[1];
@@ -263,7 +252,7 @@ public class LevelTests
     [Fact]
     public void WolfWakesWithin12AndRunsAtTheRunnerAJumpKillsItAGroundedRunnerDies()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         Play.Click("PlayerJump");
@@ -291,7 +280,7 @@ public class LevelTests
     [Fact]
     public void CrowWakesDivesDownLeftAfter0_6sAndKillsOnlyAGroundedRunner()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         var crow = Put<Crow>("Prefabs/Traps/Crow", p.transform.position + new Vector3(11, 6, 0));
@@ -321,7 +310,7 @@ public class LevelTests
     [Fact]
     public void BuffsCancelEachOtherAndBottonBlocksReleaseResourcesIntoTheRunner()
     {
-        Start();
+        Play.Level();
         Hold();
         var p = GM.gm.player;
         GameObject Pick(int i) => Put<Transform>("Prefabs/Items/Botton" + i, p.transform.position).gameObject;
@@ -370,7 +359,7 @@ public class LevelTests
     [Fact]
     public void RaidIsCalled15sInAndCountsDown45s()
     {
-        Start();
+        Play.Level();
         Hold();
         Play.Wait(12f);
         Assert.Equal(0, Label("EventTitle").alpha);
@@ -388,7 +377,7 @@ public class LevelTests
     [Fact]
     public void RaidWinPaysWeaponsAndGives10To29_LossPaysWeaponsAndTakesFloorOf30Percent()
     {
-        Start();
+        Play.Level();
         Hold();
         UM.um.StopAllCoroutines(); // no upkeep nor timed raid: only this test's raids change the resources
         UM.um.weapon = 100; UM.um.water = 50; UM.um.food = 50;
@@ -424,7 +413,7 @@ public class LevelTests
     [Fact]
     public void SunDriftsToNightfallWhichCallsARaidAndLayersScrollWithTheCamera()
     {
-        Start();
+        Play.Level();
         Clear();
         Transform sun = Cam("Sun"), back = Cam("Background"), cloud = Cam("Cloud"), cam = GM.gm.moveTran;
         float sun0 = sun.localPosition.x, back0 = back.localPosition.x, cam0 = cam.position.x;
@@ -456,7 +445,7 @@ public class LevelTests
     [Fact]
     public void UpkeepTakes10WaterAndFoodEvery15sAndRunningOutLoses()
     {
-        Start();
+        Play.Level();
         Hold();
         UM.um.food = 10;
         Play.Wait(12f);
@@ -467,7 +456,7 @@ public class LevelTests
         Assert.True(GM.gm.IsDefeat);
         Assert.Equal("Kuafu died from lack of food in Desert on day 1", Label("DieText").text);
 
-        Start();
+        Play.Level();
         Hold();
         UM.um.water = 10; UM.um.food = 10;
         Play.Wait(15f);
@@ -478,7 +467,7 @@ public class LevelTests
     [Fact]
     public void HelperButtonsShowEvery15And30sAddRunnersUpTo5AndSpeedAllUpOnceTheGuardIsDismissed()
     {
-        Start();
+        Play.Level();
         Hold();
         GameObject add = UI("AddPlayerButton").gameObject, speed = UI("AddSpeedButton").gameObject;
         Play.Wait(12f);
@@ -513,7 +502,7 @@ public class LevelTests
     [Fact]
     public void LosingShowsTheDeathThenVideoRestartsWithSuppliesRetryAndHomeStartAfresh()
     {
-        Start(data: () => { SysData.water = 40; SysData.weapon = 7; SysData.day = 2; });
+        Play.Level(data: () => { SysData.water = 40; SysData.weapon = 7; SysData.day = 2; });
         Clear();
         var gm = GM.gm;
         Fall(1.2f);
@@ -557,7 +546,7 @@ public class LevelTests
     [Fact]
     public void EndMarkerLaunchesTheRunnerAddsADaySavesRecordsAndLeadsToTheNextLevel()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         float y = p.transform.position.y;
@@ -581,7 +570,7 @@ public class LevelTests
     [Fact]
     public void ResourcesClampToTheirRangesAndLabelColoursShowTheChange()
     {
-        Start();
+        Play.Level();
         foreach (var (name, cap) in new[] { ("Water", 200), ("Food", 200), ("Weapon", 100), ("Wood", 100), ("Rock", 100) })
         {
             var property = typeof(UM).GetProperty(name.ToLower());
@@ -612,7 +601,7 @@ public class LevelTests
     [Fact]
     public void LeadRunsAt6AndAt7WhenSpedUp()
     {
-        Start();
+        Play.Level();
         Clear();
         var p = GM.gm.player;
         // Put back every half second onto the same stretch of road, so no gap ends the run.

@@ -21,13 +21,16 @@ static class Play
         Program.Boot();
     }
 
-    /// <summary>A guided start that skips to the first level (scene 2) and waits for the black to fade.</summary>
-    public static void Level()
+    /// <summary>A start in English that skips to the first level (scene 2) and waits for the black to
+    /// fade; data sets SysData before the level loads.</summary>
+    public static void Level(bool guided = true, Action data = null, float wait = 2f)
     {
-        Fresh(true);
+        Environment.SetEnvironmentVariable("LANG", "C.UTF-8");
+        Fresh(guided);
+        data?.Invoke();
         Program.Wait(0.1f);
         Click("SkipToNext");
-        Program.Wait(2f);
+        Program.Wait(wait);
     }
 
     public static void Wait(float seconds) => Program.Wait(seconds);

@@ -102,8 +102,7 @@ namespace UnityEngine
             return hit;
         }
 
-        static List<Collider2D> Colliders() =>
-            GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.enabled).ToList();
+        static List<Collider2D> Colliders() => Host.Live<Collider2D>().Where(c => c.enabled).ToList();
 
         /// <summary>Lifts sunk bodies back onto edges, then reports each pair's first overlap.</summary>
         internal static void Step()
