@@ -175,13 +175,13 @@ public class GM : MonoBehaviour {
     /// Must follow MeshDefaultSet, which creates the roads whose points are read here.
     /// </summary>
     private void ItemDefaultSet(){
-		poolUpTraps = new PoolManager<GameTrap> ("Prefabs/Traps/{0}", 100,true);
-        poolDownTraps = new PoolManager<ForTrap>("Prefabs/Traps/{0}", 100,true);
-        poolGrass = new PoolManager<ItemGrass> ("Prefabs/Scenes/Grass", 100,true);
-		poolBotton = new PoolManager<ItemBotton> ("Prefabs/Items/Botton{0}",100,true);
-        poolUpItem = new PoolManager<ItemBlock>("Prefabs/Items/Block1{0}", 100, true);
-        poolDownItem = new PoolManager<ItemBlock>("Prefabs/Items/Block0{0}", 100, true);
-        poolSubItem = new PoolManager<GameItem>("Prefabs/Items/SubItem", 100, true);
+		poolUpTraps = new PoolManager<GameTrap> (Prefabs.traps, 100,true);
+        poolDownTraps = new PoolManager<ForTrap>(Prefabs.traps, 100,true);
+        poolGrass = new PoolManager<ItemGrass> (Prefabs.grass, 100,true);
+		poolBotton = new PoolManager<ItemBotton> (Prefabs.botton,100,true);
+        poolUpItem = new PoolManager<ItemBlock>(Prefabs.upItem, 100, true);
+        poolDownItem = new PoolManager<ItemBlock>(Prefabs.downItem, 100, true);
+        poolSubItem = new PoolManager<GameItem>(Prefabs.subItem, 100, true);
 
         // WorldPoints changes toppoints in place. The roads are rebuilt by MeshBound before their
         // points are used again.
@@ -357,11 +357,11 @@ public class GM : MonoBehaviour {
 
 		// The end marker goes on whichever layer reaches further.
 		if(forPoint.x > mathPoint.x){
-			GameObject end = Extensions.LoadRes(forPoint, "Prefabs/Scenes/SceneEnd");
+			GameObject end = Extensions.LoadRes(forPoint, Prefabs.sceneEnd);
 			end.SortLayer(101, "Default", Extensions.SortMode.Decrease);
             end.layer = LayerMask.NameToLayer("ForRoad");
 		}else{
-            GameObject end = Extensions.LoadRes(mathPoint, "Prefabs/Scenes/SceneEnd");
+            GameObject end = Extensions.LoadRes(mathPoint, Prefabs.sceneEnd);
 			end.SortLayer(15, "Default", Extensions.SortMode.Decrease);
             end.layer = LayerMask.NameToLayer("Road");
 		}
@@ -383,7 +383,7 @@ public class GM : MonoBehaviour {
 	/// UM.um.person runners.
 	/// </summary>
 	public IEnumerator CreatePlayer (Vector3 pos){
-        Player c = Extensions.LoadRes(pos, "AnimsSpine/Ain_play/Baked/Ain_Player").GetComponent<Player>();
+        Player c = Extensions.LoadRes(pos, Prefabs.player).GetComponent<Player>();
         player = c;
         Player _player = c;
 		players.Add(_player);
@@ -391,7 +391,7 @@ public class GM : MonoBehaviour {
         
         while(num > 0){
 			yield return new WaitForSeconds (0.3f);
-            _player = Extensions.LoadRes(pos, "AnimsSpine/Ain_play/Baked/Ain_Player").GetComponent<Player>();
+            _player = Extensions.LoadRes(pos, Prefabs.player).GetComponent<Player>();
             players.Add(_player);
 			num--;
 		}

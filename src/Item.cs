@@ -60,7 +60,7 @@ public class Item : MonoBehaviour {
             angle = 0.5f - Random.value;
             mTrail.enabled = false;
             this.gameObject.SortLayer(layerId, "Default", Extensions.SortMode.Decrease);
-            m_Spr.sprite = Resources.Load<Sprite>(string.Format("Sprites/Items/{0}",
+            m_Spr.sprite = Resources.Load<Sprite>(string.Format(Textures.itemTexture,
                 Textures.itemName[(int)itemType]));
             transform.localScale = Vector3.one;
             transform.rotation = Quaternion.Euler(Vector3.zero);
@@ -81,7 +81,7 @@ public class Item : MonoBehaviour {
                 Vector3.up * 4;
             angle = 0.5f - Random.value;
             this.gameObject.SortLayer(layerId, "Default", Extensions.SortMode.Decrease);
-            m_Spr.sprite = Resources.Load<Sprite>(string.Format("Sprites/Items/{0}",
+            m_Spr.sprite = Resources.Load<Sprite>(string.Format(Textures.itemTexture,
                 Textures.itemName[(int)itemType]));
             transform.localScale = Vector3.one;
             transform.rotation = Quaternion.Euler(Vector3.zero);
@@ -118,7 +118,7 @@ public class Item : MonoBehaviour {
                 state = 2;
                 mTrail.enabled = true;
                 mTrail.Clear();
-                m_Spr.sprite = Resources.Load<Sprite>("Sprites/Items/Point");
+                m_Spr.sprite = Resources.Load<Sprite>(Textures.point);
             }
             else if (state == 2)
             {

@@ -156,7 +156,7 @@ public class Player : MonoBehaviour
         set 
         {
             isSpeedUp = value;
-            iconSpr.sprite = value ? Resources.Load<Sprite>("Sprites/Items/SpeedUp") : null;
+            iconSpr.sprite = value ? Resources.Load<Sprite>(Textures.speedUp) : null;
             // Turning the effect off first restarts it even when it is already active.
             itemEft.SetActive(false);
             itemEft.SetActive(value);
@@ -169,7 +169,7 @@ public class Player : MonoBehaviour
         set 
         {
             isItemAdd = value;
-            iconSpr.sprite = value ? Resources.Load<Sprite>("Sprites/Items/ItemAdd") : null;
+            iconSpr.sprite = value ? Resources.Load<Sprite>(Textures.itemAdd) : null;
             itemEft.SetActive(false);
             itemEft.SetActive(value);
         }

@@ -467,7 +467,7 @@ public class UM : MonoBehaviour
         // in the list.
         Vector3 addPos = GM.gm.players[GM.gm.players.Count - 1].transform.position + Vector3.left * 2;
         addPos.y = 8;
-        Player newPlayer = Extensions.LoadRes(addPos, "AnimsSpine/Ain_play/Baked/Ain_Player")
+        Player newPlayer = Extensions.LoadRes(addPos, Prefabs.player)
             .GetComponent<Player>();
         GM.gm.players.Add(newPlayer);
         bone -= 5;
