@@ -224,8 +224,7 @@ public static class Extensions
         //直线的单位法向量
         Vector2 curVec = vector3.IgnoreYAxis();
         // The normal points to the right of the direction, whatever the start point.
-        float param = -curVec.x;
-        Vector2 normalVec = new Vector2(curVec.y, param).normalized;//注意顺序,顺逆时针影响正负
+        Vector2 normalVec = new Vector2(curVec.y, -curVec.x).normalized;//注意顺序,顺逆时针影响正负
 
         //两个向量越靠近,点积越大,超过90°约等于0,超过90°小于0
         float result = Vector2.Dot(normalVec, pointDir);
@@ -242,8 +241,7 @@ public static class Extensions
     {
         Vector2 pointDir = (point - originPoint).normalized;
 
-        float param = -vector2.x;
-        Vector2 normalVec = new Vector2(vector2.y, param).normalized;
+        Vector2 normalVec = new Vector2(vector2.y, -vector2.x).normalized;
 
         float result = Vector2.Dot(normalVec, pointDir);
         return result < 0;

@@ -204,7 +204,7 @@ public class GM : MonoBehaviour {
 		Vector3 cPos = Vector3.zero;
 		// Leaves out both end points. Traps appear only past x 25, so the start area stays clear.
 		for(int i=1;i<pos.Length - 1;i++){
-			cPos = (Vector3)pos [i];
+			cPos = pos [i];
 			if(Random.value >= 0.6f){
 				CreateGrass (cPos,pos [pos.Length - 1],3);
 			}else if (i % 2 == 0 && Random.value >= 0.3f) {
@@ -221,7 +221,7 @@ public class GM : MonoBehaviour {
 	private void CreateForObjs(Vector2[] pos){
 		Vector3 cPos = Vector3.zero;
 		for(int i=2;i<pos.Length - 2;i++){
-			cPos = (Vector3)pos [i];
+			cPos = pos [i];
 			if(i % 2 == 0 && Random.value >= 0.7f){
                 CreateDownItem(cPos);
             }
@@ -235,7 +235,7 @@ public class GM : MonoBehaviour {
 
 	private void CreateGrass(Vector2 cPos,Vector2 mPoint,int num){
 		for(int i=0;i<num;i++){
-			poolGrass.New ((Vector3)cPos.SetYAwayRoad (0f, 500f, 800f, "Road"));
+			poolGrass.New (cPos.SetYAwayRoad (0f, 500f, 800f, "Road"));
 			cPos += Vector2.right * Random.Range (0f, 1.5f);
 			// Stops at the segment end so objects do not spill past the road piece.
 			if(cPos.x > mPoint.x)break;
@@ -244,7 +244,7 @@ public class GM : MonoBehaviour {
 
 	private void CreateUpTrap(Vector2 cPos,Vector2 mPoint,int num){
 		for(int i=0;i<num;i++){
-			poolUpTraps.New((Vector3)cPos.SetYAwayRoad(0f, 500f, 800f, "Road"));
+			poolUpTraps.New(cPos.SetYAwayRoad(0f, 500f, 800f, "Road"));
 			cPos += Vector2.right * 4;
 			if(cPos.x > mPoint.x)break;
 		}
@@ -252,7 +252,7 @@ public class GM : MonoBehaviour {
 
 	private void CreateDownTrap(Vector2 cPos,Vector2 mPoint,int num){
 		for(int i=0;i<num;i++){
-			poolDownTraps.New((Vector3)cPos.SetYAwayRoad(0f, 500f, 800f, "ForRoad"));
+			poolDownTraps.New(cPos.SetYAwayRoad(0f, 500f, 800f, "ForRoad"));
 			cPos += Vector2.right * 4;
 			if(cPos.x > mPoint.x)break;
 		}
@@ -260,7 +260,7 @@ public class GM : MonoBehaviour {
 
 	private void CreateBotton(Vector2 cPos,Vector2 mPoint,int num){
 		for(int i=0;i<num;i++){
-			poolBotton.New((Vector3)cPos.SetYAwayRoad(-0.1f, 500f, 800f, "ForRoad"));
+			poolBotton.New(cPos.SetYAwayRoad(-0.1f, 500f, 800f, "ForRoad"));
 			cPos += Vector2.right * Random.value;
 			if(cPos.x > mPoint.x)break;
 		}
@@ -268,12 +268,12 @@ public class GM : MonoBehaviour {
 
     private void CreateUpItem(Vector2 cPos)
     {
-        poolUpItem.New((Vector3)cPos.SetYAwayRoad(-0.2f, 500f, 800f, "Road"));
+        poolUpItem.New(cPos.SetYAwayRoad(-0.2f, 500f, 800f, "Road"));
     }
 
     private void CreateDownItem(Vector2 cPos)
     {
-        poolDownItem.New((Vector3)cPos.SetYAwayRoad(-0.2f, 500f, 800f, "ForRoad"));
+        poolDownItem.New(cPos.SetYAwayRoad(-0.2f, 500f, 800f, "ForRoad"));
     }
 
 
@@ -305,7 +305,7 @@ public class GM : MonoBehaviour {
 			gameRoad [i].AddOutline (0.1f, lineMat,PolyMesh2D.OutlingType.all);
 			gameRoad [i].AddEdge2D ();
 			// The next piece starts from this end point.
-			mathPoint = (Vector3)gameRoad [i].lastpoint;
+			mathPoint = gameRoad [i].lastpoint;
 
 			gameForRoad[i] = new GameObject(string.Format("Road1{0}",i)).AddComponent<PolyMesh2D> ();
 			gameForRoad[i].gameObject.tag = "Road";
@@ -316,7 +316,7 @@ public class GM : MonoBehaviour {
 			gameForRoad[i].MeshBound(3f, 5f, -0.5f, 0.5f, 50, -3.5f, -5);
 			gameForRoad[i].AddOutline(0.1f, lineMat,PolyMesh2D.OutlingType.all);
 			gameForRoad[i].AddEdge2D ();
-			forPoint = (Vector3)gameForRoad [i].lastpoint;
+			forPoint = gameForRoad [i].lastpoint;
 
 			gameRoad [i].transform.parent = roadPack.transform;
 			gameForRoad [i].transform.parent = roadPack.transform;
@@ -333,22 +333,22 @@ public class GM : MonoBehaviour {
 			yield return new WaitForSeconds (0.1f);
 			// Once the camera is within 25 units of a layer's end, the older of its two pieces is
 			// moved ahead. Each layer is checked ten times a second.
-			if(DisMatch((Vector2)moveTran.position,(Vector2)mathPoint,25f)){
+			if(DisMatch(moveTran.position,mathPoint,25f)){
                 gameRoad[roadIndex].transform.position = mathPoint + Vector3.right * Random.Range(2, 5) * 4f;
 				gameRoad[roadIndex].MeshBound(3f, 5f, -0.5f, 0.5f, 50,1.5f,-1);
 				gameRoad[roadIndex].AddOutline(0.1f, lineMat, PolyMesh2D.OutlingType.all);
 				gameRoad[roadIndex].AddEdge2D();
-				mathPoint = (Vector3)gameRoad[roadIndex].lastpoint;
+				mathPoint = gameRoad[roadIndex].lastpoint;
 				CreateBackObjs(gameRoad[roadIndex].WorldPoints(gameRoad[roadIndex].toppoints));
 				roadIndex++;
 				roadIndex = roadIndex % 2;
 			}
-			if(DisMatch((Vector2)moveTran.position,(Vector2)forPoint,25f)){
+			if(DisMatch(moveTran.position,forPoint,25f)){
                 gameForRoad[forIndex].transform.position = forPoint + Vector3.right * Random.Range(1, 3) * 4f;
                 gameForRoad[forIndex].MeshBound(3f, 5f, -0.5f, 0.5f, 50, -3.5f, -5);
 				gameForRoad[forIndex].AddOutline(0.1f, lineMat, PolyMesh2D.OutlingType.all);
 				gameForRoad[forIndex].AddEdge2D();
-				forPoint = (Vector3)gameForRoad[forIndex].lastpoint;
+				forPoint = gameForRoad[forIndex].lastpoint;
 				CreateForObjs (gameForRoad [forIndex].WorldPoints (gameForRoad [forIndex].toppoints));
 				forIndex++;
 				forIndex = forIndex % 2;
@@ -383,9 +383,8 @@ public class GM : MonoBehaviour {
 	/// UM.um.person runners.
 	/// </summary>
 	public IEnumerator CreatePlayer (Vector3 pos){
-        Player c = Extensions.LoadRes(pos, Prefabs.player).GetComponent<Player>();
-        player = c;
-        Player _player = c;
+        Player _player = Extensions.LoadRes(pos, Prefabs.player).GetComponent<Player>();
+        player = _player;
 		players.Add(_player);
 		int num = UM.um.person - 1;
         

@@ -78,7 +78,7 @@ public class PolyMesh2D : MonoBehaviour {
 		float newy = 0f;
 		// This assigns to the array elements, so botpoints[0] gets a copy and the next line
 		// changes only the bottom point.
-		botpoints[0] = toppoints[0] = (Vector2)transform.position;
+		botpoints[0] = toppoints[0] = transform.position;
 		botpoints[0].y = -maxheight;
 
 		for(int i=1;i<vectnum;i++){
@@ -113,12 +113,12 @@ public class PolyMesh2D : MonoBehaviour {
 		for(int i=0;i<vectnum;i++){
 			// Stops before the last point, which has no right neighbour for toppoints[i+1].
 			if((i * 6) > mvertices.Length - 6)break;
-			mvertices[i * 6] = (Vector3)botpoints[i];
-			mvertices[i * 6 + 1] = (Vector3)toppoints[i];
-			mvertices[i * 6 + 2] = (Vector3)toppoints[i+1]; 
-			mvertices[i * 6 + 3] = (Vector3)botpoints[i];
-			mvertices[i * 6 + 4] = (Vector3)toppoints[i+1]; 
-			mvertices[i * 6 + 5] = (Vector3)botpoints[i+1]; 
+			mvertices[i * 6] = botpoints[i];
+			mvertices[i * 6 + 1] = toppoints[i];
+			mvertices[i * 6 + 2] = toppoints[i+1]; 
+			mvertices[i * 6 + 3] = botpoints[i];
+			mvertices[i * 6 + 4] = toppoints[i+1]; 
+			mvertices[i * 6 + 5] = botpoints[i+1]; 
 		}
 		for(int i =0;i<mvertices.Length;i++){
 			// Each vertex is used by exactly one triangle, so the indices are just 0..n-1 in the
@@ -147,19 +147,19 @@ public class PolyMesh2D : MonoBehaviour {
 		case OutlingType.up:
 			myline.positionCount = toppoints.Length;
 			for (int i = 0; i < myline.positionCount; i++) {
-				myline.SetPosition (i, (Vector3)toppoints [i]);
+				myline.SetPosition (i, toppoints [i]);
 			}
 			break;
 		case OutlingType.down:
 			myline.positionCount = botpoints.Length;
 			for (int i = 0; i < myline.positionCount; i++) {
-				myline.SetPosition (i, (Vector3)botpoints [i]);
+				myline.SetPosition (i, botpoints [i]);
 			}
 			break;
 		case OutlingType.all:
 			myline.positionCount = roundpoints.Length;
 			for (int i = 0; i < myline.positionCount; i++) {
-				myline.SetPosition (i, (Vector3)roundpoints [i]);
+				myline.SetPosition (i, roundpoints [i]);
 			}
 			break;
 		}
