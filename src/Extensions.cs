@@ -264,10 +264,10 @@ public static class Extensions
         float C = endPos.x * origin.y - origin.x * endPos.y;
 
         // Zero when the two end points match, so the result is NaN or infinite.
-        float cur00 = Mathf.Sqrt(A * A + B * B);
+        float lineLength = Mathf.Sqrt(A * A + B * B);
 
         Vector2 pos = point.IgnoreYAxis();
-        return Mathf.Abs((A * pos.x + B * pos.y + C) / cur00);
+        return Mathf.Abs((A * pos.x + B * pos.y + C) / lineLength);
     }
 
     /// <summary>
@@ -282,8 +282,8 @@ public static class Extensions
         float B = startPoint.x - endPoint.x;
         float C = endPoint.x * startPoint.y - startPoint.x * endPoint.y;
 
-        float cur00 = Mathf.Sqrt(A * A + B * B);
-        return Mathf.Abs((A * point.x + B * point.y + C) / cur00);
+        float lineLength = Mathf.Sqrt(A * A + B * B);
+        return Mathf.Abs((A * point.x + B * point.y + C) / lineLength);
     }
 
 

@@ -51,13 +51,13 @@ public class Player : MonoBehaviour
 
             if (mIndex - 1 >= 0)
             {
-                float disStance = GM.gm.players[mIndex - 1].transform.position.x - transform.position.x;
+                float distance = GM.gm.players[mIndex - 1].transform.position.x - transform.position.x;
 
                 // Level with or ahead of the runner in front, the target is 0, so the follower
                 // eases to a stop.
-                if (disStance <= 0) return 0;
+                if (distance <= 0) return 0;
 
-                return disStance + (GM.gm.players[mIndex - 1].maxSpeed - 2);
+                return distance + (GM.gm.players[mIndex - 1].maxSpeed - 2);
             }
 
             return IsSpeedUp ? 7f : 6f;
@@ -91,7 +91,7 @@ public class Player : MonoBehaviour
     }
 
     //下落状态属性
-    public bool IsGrand
+    public bool IsGround
     {
         // This getter has a side effect on IsDrop. Below 0.1 from the road counts as grounded.
         // Above 4 it counts as dropping. Between those it does not.
@@ -188,7 +188,7 @@ public class Player : MonoBehaviour
     //判断当前下落状态
     void DropWatch()
     {
-        if (!IsGrand)
+        if (!IsGround)
         {
             // Gravity: ym drops by deltaTime each frame and is clamped back to -0.3 once below it.
             dropSpeed = dropSpeed < -0.3f ? -0.3f : dropSpeed - Time.deltaTime;

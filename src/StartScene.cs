@@ -10,8 +10,8 @@ using System.Collections.Generic;
 public class StartScene : MonoBehaviour
 {
     private Skybox skybox;          //天空盒对象
-    private float thickne;          //当前天空盒的高度雾密度
-    private float thicknechange = 0.5f; //天空盒高度雾渐变的大小
+    private float exposure;          //当前天空盒的亮度
+    private float exposureChange = 0.5f; //天空盒亮度渐变的大小
     private float startTime;        //加载开始时间
 
     private bool canClick;          //按键响应开关
@@ -158,10 +158,10 @@ public class StartScene : MonoBehaviour
 
             // Exposure rises 0.5 per second and is capped at 1, so it reaches full after 2
             // seconds.
-            thickne += Time.deltaTime * thicknechange;  //当前密度等于自身加上当前帧间时间乘上密度变化
+            exposure += Time.deltaTime * exposureChange;  //当前亮度等于自身加上当前帧间时间乘上亮度变化
 
-            if (thickne > 1) thickne = 1;      //如果当前密度值大于1，等于1
-            skybox.material.SetFloat("_Exposure", thickne);   //天空盒亮度等于当前密度值
+            if (exposure > 1) exposure = 1;      //如果当前亮度值大于1，等于1
+            skybox.material.SetFloat("_Exposure", exposure);   //天空盒亮度等于当前亮度值
 
             // Fog holds at minimum for 2 seconds after StartAnim, then blends to maximum over 1.8
             // seconds. Example: 2.9 s gives lerp 0.5. This loop never exits on its own.

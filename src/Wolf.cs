@@ -22,7 +22,7 @@ public class Wolf : BaseTrap
     private string locLayer { get { return IsDead ? "UI" : transform.position.y >= -2 ? "Road" : "ForRoad"; } }
 
     private bool isDead = false;
-    private bool isGrand
+    private bool isGround
     {
         get
         {
@@ -53,14 +53,14 @@ public class Wolf : BaseTrap
             // The fixed 0.05 factor per frame makes acceleration depend on frame rate. A dead wolf
             // stays stopped.
             M_Speed = Mathf.Lerp(M_Speed, IsDead ? 0 : maxSpeed, 0.05f);  //陷阱的速度用线性插值换算，逐渐接近maxSpeed
-            IsGrandWatch();                 //判断是否连续下落
+            IsGroundWatch();                 //判断是否连续下落
             transform.position += m_vect;   //让狼朝理想状态加速，但小于maxSpeed
         }
     }
 
-    private void IsGrandWatch()  //判断狼是否处于下落状态
+    private void IsGroundWatch()  //判断狼是否处于下落状态
     {
-        if (!isGrand)   //如果不处于草地上
+        if (!isGround)   //如果不处于草地上
         {
             // Gravity lowers ym by deltaTime each frame, clamped at -0.3.
             ym = ym > -0.3f ? ym - Time.deltaTime : -0.3f;  //动态高度逐渐向下降
