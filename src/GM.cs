@@ -295,7 +295,6 @@ public class GM : MonoBehaviour {
 		for(int i=0;i<2;i++){
 			gameRoad[i] = new GameObject(string.Format("Road0{0}",i)).AddComponent<PolyMesh2D> ();
 			gameRoad[i].gameObject.tag = "Road";
-            //add new layer logic
             gameRoad[i].gameObject.layer = LayerMask.NameToLayer("Road");
 			gameRoad[i].transform.position = i == 0 ? mathPoint : mathPoint + Vector3.right * Random.Range (2, 5) * 4f;
             gameRoad[i].DefaultSet (14, meshMat, 1, "Default");
@@ -309,7 +308,6 @@ public class GM : MonoBehaviour {
 
 			gameForRoad[i] = new GameObject(string.Format("Road1{0}",i)).AddComponent<PolyMesh2D> ();
 			gameForRoad[i].gameObject.tag = "Road";
-            //add new layer logic
             gameForRoad[i].gameObject.layer = LayerMask.NameToLayer("ForRoad");
 			gameForRoad[i].transform.position = i == 0 ? forPoint : forPoint + Vector3.right * Random.Range (1, 3) * 4f;
             gameForRoad[i].DefaultSet(14, meshMat,100,"Default");

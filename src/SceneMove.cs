@@ -85,7 +85,7 @@ public class SceneMove : MonoBehaviour {
         {
             NewPosMath();
         }
-        else if (transform.localPosition.x >= createdis && (int)moveDir == 0)
+        else if (transform.localPosition.x >= createdis && moveDir == MoveDir.Right)
         {
             NewPosMath();
         }
@@ -106,7 +106,7 @@ public class SceneMove : MonoBehaviour {
 			break;
 		case ObjType.Dragon:
 			//Sprite Repeat  just like normal
-                transform.localPosition += Vector3.right * dirParam * createdis * 3f; ;
+                transform.localPosition += Vector3.right * dirParam * createdis * 3f;
 			break;
 		case ObjType.Sun:
                 // Reflects the sun to the camera's other side, and passing the edge starts the

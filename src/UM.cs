@@ -219,8 +219,8 @@ public class UM : MonoBehaviour
     {
         if (fromData)
         {
-            // dataCopy holds the same array as SysData.dataArr, not a snapshot; DataReward later
-            // reads from it. Order: person, water, food, weapon, wood, rock, bone, eventCount.
+            // dataCopy is a snapshot, since SysData.dataArr builds a new array on each read; DataReward
+            // later reads from it. Order: person, water, food, weapon, wood, rock, bone, eventCount.
             dataCopy = SysData.dataArr;
         }
         person = dataCopy[0];
